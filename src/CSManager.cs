@@ -109,7 +109,7 @@ public class CSManager : MonoBehaviour
                 FindObjectOfType<Text>().text = "PRESS THE BOTTOM CONTROLLER BUTTON TO JOIN";
             }
         }
-        else if (SceneManager.GetActiveScene().name == "Mountaintop" && !spawning)
+        else if ((SceneManager.GetActiveScene().name == "Mountaintop" || SceneManager.GetActiveScene().name == "Volcano" || SceneManager.GetActiveScene().name == "IceLake") && !spawning)
         {
             spawning = true;
             FindObjectOfType<Manager>().SpawnPlayers(settings, characters);

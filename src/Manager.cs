@@ -119,6 +119,7 @@ public class Manager : MonoBehaviour
                     vehicle.controlType = characters[j].joystickType;
                     vehicle.jc_ind = characters[j].joystickNumber;
                     vehicle.bearType = Vehicle.BearList.BrownBear;
+                    bear.GetComponent<BearInfo>().playerSpawnPoint = spawnPoints[i];
                     Instantiate(bear, spawnPoints[i].transform.position, Quaternion.identity);
                     arrInd++;
                     break;
@@ -130,6 +131,7 @@ public class Manager : MonoBehaviour
 
         UIManager uim = FindObjectOfType<UIManager>();
         uim.numberOfPlayers = players.Count;
+        uim.playerList = new List<GameObject>(players);
         uim.setupUI();
 
         // PegManager now holds this same list object.

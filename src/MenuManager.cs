@@ -13,6 +13,7 @@ public class MenuManager : MonoBehaviour
         if (SceneManager.GetActiveScene().name == "GameOver")
         {
             // The winner string is written by Manager just before GameOver loads.
+            text = FindObjectOfType<Text>();
             text.text = PlayerPrefs.GetString("winner") + " wins!";
         }
     }

@@ -59,8 +59,8 @@ public class Vehicle : MonoBehaviour
     /// </summary>
     public int controlType = 0; //0 for joycon, 1 controller w/ settings, 2 modern settings controller
 
-    // Start is called before the first frame update
-    private void Start()
+    // Awake is called when the bear is created, so the spawner's HUD setup finds it ready
+    private void Awake()
     {
         // Overwrites any Rigidbody assigned in the inspector with the one on this object.
         rb = gameObject.GetComponent<Rigidbody>();
