@@ -88,7 +88,8 @@ static class Scenes
         {
             Make("Peg", pegs.transform, x: 100 * MathF.Sin(i * MathF.PI / 8), y: 301, z: 100 * MathF.Cos(i * MathF.PI / 8));
         }
-        Box(Make("DangerZone", tag: "DangerZone", y: 245), 500, 100, 500, true);
+        // Open past the far edge (z over 130), where a bear flung off falls below 260 instead.
+        Box(Make("DangerZone", tag: "DangerZone", y: 245, z: -60), 500, 100, 380, true);
         Make("StrugglePoint", y: 301);
         Make("SpawnPoint1", tag: "SpawnPoint", y: 301, z: -75);
         Make("SpawnPoint2", tag: "SpawnPoint", y: 301, z: 75);

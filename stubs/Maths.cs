@@ -140,9 +140,10 @@ namespace UnityEngine
         public static float Lerp(float a, float b, float t) => a + (b - a) * Math.Clamp(t, 0f, 1f);
     }
 
+    /// <summary>Seeded anew at each start, so that a run can be played again.</summary>
     public static class Random
     {
-        static readonly System.Random source = new System.Random();
+        internal static System.Random source = new System.Random(0);
 
         /// <summary>Both ends can come out.</summary>
         public static float Range(float min, float max) => min + (max - min) * source.Next(0, 1000001) / 1000000f;

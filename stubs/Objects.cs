@@ -208,7 +208,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// The stand-in's own frame loop: Start, Update, coroutines, physics, then the end of the frame's
+    /// The stand-in's own frame loop: Start, physics, Update, coroutines, then the end of the frame's
     /// destroys and scene load. A message that throws is printed to standard error and the frame goes on.
     /// </summary>
     public static class Engine
@@ -237,6 +237,7 @@ namespace UnityEngine
             scenes.Clear();
             PlayerPrefs.values.Clear();
             Physics.contacts.Clear();
+            Random.source = new System.Random(0);
             activeScene = "";
             sceneToLoad = null;
             frame = 0;
@@ -259,6 +260,7 @@ namespace UnityEngine
                 behaviour.started = true;
                 Send(behaviour, "Start");
             }
+            Physics.Step();
             foreach (MonoBehaviour behaviour in Behaviours())
             {
                 if (behaviour.destroyed || !behaviour.enabled || !behaviour.gameObject.activeInHierarchy) continue;
@@ -273,7 +275,6 @@ namespace UnityEngine
             {
                 if (routines.Contains(routine) && routine.resumeAt <= Time.fixedTime + 1e-4f) Step(routine);
             }
-            Physics.Step();
             frame++;
             while (doomed.Count > 0)
             {

@@ -21,7 +21,7 @@ public class GameTests
     }
 
     /// <summary>Dashes Joy-Con jc's bear off the edge ahead of it and waits for the fall to end.</summary>
-    static void Fall(string jc) => Play($"1 {jc}.stick=-1,0 {jc}.DPAD_RIGHT", $"15 {jc}.stick=-1,0", "60");
+    static void Fall(string jc) => Play($"1 {jc}.stick=-1,0 {jc}.DPAD_RIGHT", $"15 {jc}.stick=-1,0", "100");
 
     /// <summary>Joins each controller with colour i for player i, readies all, starts and opens the level.</summary>
     static Vehicle[] Level(string level = "Mountaintop", params string[] controllers)
@@ -89,14 +89,19 @@ public class GameTests
     }
 
     [Fact]
-    public void StartNeedsAllReadyAndWaitsHalfASecond()
+    public void StartNeedsAllJoinedReadyAndWaitsHalfASecond()
     {
-        Game.Start();
+        const string start = "PRESS THE BOTTOM CONTROLLER BUTTON TO START", join = "PRESS THE BOTTOM CONTROLLER BUTTON TO JOIN";
+        Game.Start("right", "right", "right");
         Play("click LoadCharacterSelect", "1 jc0.DPAD_RIGHT jc1.DPAD_RIGHT", "1 jc0.stick=0,1 jc1.stick=0,-1", "1 jc0.DPAD_RIGHT jc1.DPAD_RIGHT", "1");
-        Assert.Equal("PRESS THE BOTTOM CONTROLLER BUTTON TO START", Prompt);
+        Assert.Equal(start, Prompt);
+        Play("1 jc2.DPAD_RIGHT", "1");
+        Assert.Equal(join, Prompt);
+        Play("1 jc2.DPAD_UP", "1");
+        Assert.Equal(start, Prompt);
         Play("1 jc1.DPAD_UP", "1");
-        Assert.Equal("PRESS THE BOTTOM CONTROLLER BUTTON TO JOIN", Prompt);
-        Play("1 jc1.DPAD_RIGHT", "1", "1 jc0.DPAD_RIGHT");
+        Assert.Equal(join, Prompt);
+        Play("1 jc1.DPAD_RIGHT", "15", "1 jc0.DPAD_RIGHT");
         Assert.Equal("CharacterSelect", Scene);
         Play("31", "1 jc0.DPAD_RIGHT");
         Assert.Equal("LevelSelect", Scene);
@@ -135,9 +140,9 @@ public class GameTests
         Vehicle bear = Level()[0];
         Play("1 jc0.DPAD_RIGHT");
         Assert.Equal(100.15f, bear.stamina, 2);
-        Play("1", "1 jc0.stick=-1,0 jc0.DPAD_RIGHT");
+        Play("1", "1 jc0.stick=-1,0 jc0.DPAD_RIGHT", "1");
         Assert.True(bear.rb.velocity.magnitude > 85);
-        Play("119");
+        Play("118");
         Assert.Equal(50.15f, bear.stamina, 2);
         Play("30 jc0.stick=0,-1", "1 jc0.stick=-1,0 jc0.DPAD_RIGHT", "1", "1 jc0.stick=-1,0 jc0.DPAD_RIGHT");
         Assert.InRange(bear.stamina, 4f, 5f);
@@ -193,15 +198,17 @@ public class GameTests
     }
 
     [Fact]
-    public void AFastBearFallsLosesALifeAndRespawnsAtRest()
+    public void AFastBearFallsLosesALifeBelowTheArenaOrInTheDangerZoneAndRespawnsAtRest()
     {
-        Vehicle bear = Level()[1];
+        Vehicle[] bears = Level();
         Play("1 jc1.stick=-1,0 jc1.DPAD_RIGHT", "15 jc1.stick=-1,0");
-        Assert.True(bear.fellOffLevel);
-        Play("60");
-        Assert.Equal(2, bear.GetComponent<BearInfo>().lives);
-        Assert.Equal((new Vector3(0, 301, 75), 0f), (bear.transform.position, bear.rb.velocity.magnitude));
-        Assert.InRange(bear.stamina, 100f, 100.2f);
+        Assert.True(bears[1].fellOffLevel);
+        Play("100");
+        Assert.Equal(2, bears[1].GetComponent<BearInfo>().lives);
+        Assert.Equal((new Vector3(0, 301, 75), 0f), (bears[1].transform.position, bears[1].rb.velocity.magnitude));
+        Assert.InRange(bears[1].stamina, 100f, 100.2f);
+        Play("60 jc0.stick=0,1", "1 jc0.stick=-1,0 jc0.DPAD_RIGHT", "15 jc0.stick=-1,0", "25");
+        Assert.Equal((2, new Vector3(0, 301, -75)), (bears[0].GetComponent<BearInfo>().lives, bears[0].transform.position));
     }
 
     [Fact]
@@ -227,7 +234,7 @@ public class GameTests
     }
 
     [Fact]
-    public void APickupAppearsInItsZoneAndGivesItsBoostToTheBearThatTouchesIt()
+    public void PickupsAppearInTheirZoneAndGiveTheirBoostToTheBearThatTouchesThem()
     {
         Vehicle bear = Level()[0];
         Play("597");
@@ -237,13 +244,21 @@ public class GameTests
         Vector3 first = pickup.transform.position;
         Assert.True(Mathf.Abs(first.x) <= 2 && Mathf.Abs(first.z) <= 2);
         Play("10");
-        Assert.NotEqual((first.y, Quaternion.identity), (pickup.transform.position.y, pickup.transform.rotation));
-        Play("160 jc0.stick=-1,0");
+        Assert.NotEqual(first.y, pickup.transform.position.y);
+        Assert.NotEqual(Quaternion.identity, pickup.transform.rotation);
+        // The bear stops in the zone, so each later pickup touches it as it appears, 10 s after the last.
+        Play("116 jc0.stick=-1,0", "100");
         Assert.True(pickup == null);
-        Assert.Equal(pickup is SpeedBoost ? (160f, 1000f) : (80f, 1500f), (bear.forceAmt, bear.bounceScalar));
+        var boosts = new[] { (bear.forceAmt, bear.bounceScalar) }.ToList();
+        for (int next = 0; next < 3; next++)
+        {
+            Play("650");
+            boosts.Add((bear.forceAmt, bear.bounceScalar));
+        }
+        Assert.Equal((pickup is SpeedBoost ? 160f : 80f, pickup is SpeedBoost ? 1000f : 1500f), boosts[0]);
+        Assert.Equal(new[] { (80f, 1500f), (160f, 1000f) }, boosts.Distinct().OrderBy(b => b.Item1));
         Play("300");
         Assert.Equal((80f, 1000f), (bear.forceAmt, bear.bounceScalar));
-        Assert.True(Object.FindObjectOfType<PowerUpSpawner>().hasPowerUp);
     }
 
     [Fact]
