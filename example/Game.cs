@@ -53,8 +53,7 @@ public static class Game
                 return false;
             }
             method.Invoke(menu, null);
-            Play(1, new List<string>(), new Dictionary<string, float>(), Released());
-            return true;
+            words = new[] { "1" };
         }
         if (!int.TryParse(words[0], out int frames))
         {
@@ -63,7 +62,7 @@ public static class Game
         }
         var buttons = new List<string>();
         var axes = new Dictionary<string, float>();
-        var joycons = Released();
+        var joycons = JoyconManager.Instance.j.Select(_ => (buttons: new List<Joycon.Button>(), stick: new float[2], gyro: Vector3.zero)).ToArray();
         try
         {
             foreach (string word in words.Skip(1))
@@ -83,20 +82,11 @@ public static class Game
                 else buttons.Add(word);
             }
         }
-        catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
+        catch (Exception)
         {
             Console.Error.WriteLine("not an input line: " + line);
             return false;
         }
-        Play(frames, buttons, axes, joycons);
-        return true;
-    }
-
-    static (List<Joycon.Button> buttons, float[] stick, Vector3 gyro)[] Released()
-        => JoyconManager.Instance.j.Select(_ => (new List<Joycon.Button>(), new float[2], Vector3.zero)).ToArray();
-
-    static void Play(int frames, List<string> buttons, Dictionary<string, float> axes, (List<Joycon.Button> buttons, float[] stick, Vector3 gyro)[] joycons)
-    {
         for (int frame = 0; frame < frames && !Engine.quit; frame++)
         {
             Input.SetFrame(buttons, axes);
@@ -106,6 +96,7 @@ public static class Game
             }
             Engine.Frame();
         }
+        return true;
     }
 
     /// <summary>The scene as text: its name, each Text, Slider and shown Image, each pickup and each bear.</summary>
