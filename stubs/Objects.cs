@@ -255,20 +255,12 @@ namespace UnityEngine
 
         public static void Frame()
         {
-            foreach (MonoBehaviour behaviour in Behaviours().Where(b => !b.started))
-            {
-                behaviour.started = true;
-                Send(behaviour, "Start");
-            }
+            Behaviours().ForEach(StartOnce);
             Physics.Step();
             foreach (MonoBehaviour behaviour in Behaviours())
             {
                 if (behaviour.destroyed || !behaviour.enabled || !behaviour.gameObject.activeInHierarchy) continue;
-                if (!behaviour.started)
-                {
-                    behaviour.started = true;
-                    Send(behaviour, "Start");
-                }
+                StartOnce(behaviour);
                 Send(behaviour, "Update");
             }
             foreach (Routine routine in routines.ToArray())
@@ -283,6 +275,13 @@ namespace UnityEngine
                 foreach (GameObject gameObject in batch) DestroyNow(gameObject);
             }
             if (sceneToLoad != null) Load();
+        }
+
+        static void StartOnce(MonoBehaviour behaviour)
+        {
+            if (behaviour.started) return;
+            behaviour.started = true;
+            Send(behaviour, "Start");
         }
 
         internal static IEnumerable<GameObject> Live() => objects.Where(g => g.activeInHierarchy).ToList();
