@@ -169,17 +169,11 @@ namespace UnityEngine
         public Transform Find(string n) => children.FirstOrDefault(c => c.gameObject.name == n);
         public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
 
-        public void Rotate(Vector3 axis, float angle, Space relativeTo)
-        {
-            Quaternion turn = Quaternion.AngleAxis(angle, axis);
-            rotation = relativeTo == Space.Self ? rotation * turn : turn * rotation;
-        }
+        public void Rotate(Vector3 axis, float angle, Space relativeTo) => Turn(Quaternion.AngleAxis(angle, axis), relativeTo);
 
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            Quaternion turn = Quaternion.Euler(eulers.x, eulers.y, eulers.z);
-            rotation = relativeTo == Space.Self ? rotation * turn : turn * rotation;
-        }
+        public void Rotate(Vector3 eulers, Space relativeTo) => Turn(Quaternion.Euler(eulers.x, eulers.y, eulers.z), relativeTo);
+
+        void Turn(Quaternion turn, Space relativeTo) => rotation = relativeTo == Space.Self ? rotation * turn : turn * rotation;
 
         public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
         {
