@@ -47,42 +47,42 @@ public class CSManager : MonoBehaviour
         {
             // Controller n joins on its own submit press; the added flag blocks a second join
             // until RemovePlayer clears it.
-            if (joycons.Count != 0 && controllerTypes.Length != 0 && !added[0] && SubmitButtonPressed(1))
+            if (controllerTypes.Length != 0 && (controllerTypes[0].x != 0 || joycons.Count > controllerTypes[0].y) && !added[0] && SubmitButtonPressed(1))
             {
                 added[0] = true;
                 AddPlayer(0);
             }
-            if (joycons.Count > 1 && controllerTypes.Length > 1 && !added[1] && SubmitButtonPressed(2))
+            if (controllerTypes.Length > 1 && (controllerTypes[1].x != 0 || joycons.Count > controllerTypes[1].y) && !added[1] && SubmitButtonPressed(2))
             {
                 added[1] = true;
                 AddPlayer(1);
             }
-            if (joycons.Count > 2 && controllerTypes.Length > 2 && !added[2] && SubmitButtonPressed(3))
+            if (controllerTypes.Length > 2 && (controllerTypes[2].x != 0 || joycons.Count > controllerTypes[2].y) && !added[2] && SubmitButtonPressed(3))
             {
                 added[2] = true;
                 AddPlayer(2);
             }
-            if (joycons.Count > 3 && controllerTypes.Length > 3 && !added[3] && SubmitButtonPressed(4))
+            if (controllerTypes.Length > 3 && (controllerTypes[3].x != 0 || joycons.Count > controllerTypes[3].y) && !added[3] && SubmitButtonPressed(4))
             {
                 added[3] = true;
                 AddPlayer(3);
             }
-            if (joycons.Count > 4 && controllerTypes.Length > 4 && !added[4] && SubmitButtonPressed(5))
+            if (controllerTypes.Length > 4 && (controllerTypes[4].x != 0 || joycons.Count > controllerTypes[4].y) && !added[4] && SubmitButtonPressed(5))
             {
                 added[4] = true;
                 AddPlayer(4);
             }
-            if (joycons.Count > 5 && controllerTypes.Length > 5 && !added[5] && SubmitButtonPressed(6))
+            if (controllerTypes.Length > 5 && (controllerTypes[5].x != 0 || joycons.Count > controllerTypes[5].y) && !added[5] && SubmitButtonPressed(6))
             {
                 added[5] = true;
                 AddPlayer(5);
             }
-            if (joycons.Count > 6 && controllerTypes.Length > 6 && !added[6] && SubmitButtonPressed(7))
+            if (controllerTypes.Length > 6 && (controllerTypes[6].x != 0 || joycons.Count > controllerTypes[6].y) && !added[6] && SubmitButtonPressed(7))
             {
                 added[6] = true;
                 AddPlayer(6);
             }
-            if (joycons.Count > 7 && controllerTypes.Length > 7 && !added[7] && SubmitButtonPressed(8))
+            if (controllerTypes.Length > 7 && (controllerTypes[7].x != 0 || joycons.Count > controllerTypes[7].y) && !added[7] && SubmitButtonPressed(8))
             {
                 added[7] = true;
                 AddPlayer(7);

@@ -60,13 +60,13 @@ public class GameTests
     }
 
     [Fact]
-    public void EachControllerJoinsOnceBySubmitWhileEnoughJoyConsAreConnected()
+    public void EachControllerJoinsOnceBySubmit()
     {
-        Game.Start("left", "pad", "right");
-        Play("click LoadCharacterSelect", "1 jc0.DPAD_RIGHT jc1.DPAD_RIGHT", "1 jc0.DPAD_LEFT A2 jc1.DPAD_RIGHT", "1", "1 jc0.DPAD_LEFT A2");
+        Game.Start("left", "right", "pad");
+        Play("click LoadCharacterSelect", "1 jc0.DPAD_RIGHT A3", "1 jc0.DPAD_LEFT jc1.DPAD_RIGHT", "1", "1 jc0.DPAD_LEFT jc1.DPAD_RIGHT A3");
         CharacterSelect[] slots = All<CharacterSelect>();
-        Assert.Equal(new[] { (0, 0, 0), (1, 2, 1) }, slots.Select(s => (s.controllerType, s.jc_ind, s.playerIndex)));
-        Assert.Equal(new[] { "Portrait1", "Portrait2" }, slots.Select(s => s.transform.parent.gameObject.name));
+        Assert.Equal(new[] { (1, 3, 0), (0, 0, 1), (0, 1, 2) }, slots.Select(s => (s.controllerType, s.jc_ind, s.playerIndex)));
+        Assert.Equal(new[] { "Portrait1", "Portrait2", "Portrait3" }, slots.Select(s => s.transform.parent.gameObject.name));
     }
 
     [Fact]
@@ -112,7 +112,7 @@ public class GameTests
     {
         foreach (string level in new[] { "Mountaintop", "Volcano", "IceLake" })
         {
-            Vehicle[] bears = Level(level, "right", "pad", "right");
+            Vehicle[] bears = Level(level, "right", "pad");
             Assert.Equal(new[] { "Red Bear", "Blue Bear" }, bears.Select(b => b.gameObject.name));
             Assert.Equal(new[] { (0, 0), (1, 2) }, bears.Select(b => (b.controlType, b.jc_ind)));
             Assert.Equal(new[] { -75f, 75f }, bears.Select(b => b.transform.position.z));
@@ -175,7 +175,7 @@ public class GameTests
     [Fact]
     public void ASlowBearAtTheEdgeStrugglesAndTenPressesPullItBack()
     {
-        Vehicle pad = Level("Mountaintop", "right", "pad", "right")[1];
+        Vehicle pad = Level("Mountaintop", "right", "pad")[1];
         Play("100 Vertical2=-1");
         Assert.True(pad.rb.isKinematic);
         for (int press = 0; press < 9; press++) Play("1 B2", "1");
