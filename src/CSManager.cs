@@ -122,13 +122,13 @@ public class CSManager : MonoBehaviour
     /// </summary>
     void DetectControllerTypes()
     {
-        string[] temp = Input.GetJoystickNames();
-        added = new bool[temp.Length];
-        controllerTypes = new Vector2Int[temp.Length];
+        string[] joystickNames = Input.GetJoystickNames();
+        added = new bool[joystickNames.Length];
+        controllerTypes = new Vector2Int[joystickNames.Length];
         int joyconIndex = 0;
-        for (int i = 0; i < temp.Length; i++)
+        for (int i = 0; i < joystickNames.Length; i++)
         {
-            if (temp[i].Length == 16 || temp[i].Length == 0)
+            if (joystickNames[i].Length == 16 || joystickNames[i].Length == 0)
             {
                 controllerTypes[i] = new Vector2Int(0, joyconIndex);
                 joyconIndex++;
