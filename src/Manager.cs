@@ -78,10 +78,9 @@ public class Manager : MonoBehaviour
             {
                 // Also removed from PegManager's list before destroying, so it is not checked
                 // afterwards.
-                GameObject tempA = A;
                 players.Remove(A);
                 pegManager.bumperCars.Remove(A);
-                Destroy(tempA);
+                Destroy(A);
             }
         }
     }
